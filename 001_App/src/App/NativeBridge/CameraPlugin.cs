@@ -1,0 +1,54 @@
+/*
+ * Connects the camera code to a native library. ICameraBridge abstracts listing devices, creating
+ * a target RenderTexture, opening a session on it, polling that session and closing it.
+ * NativeCamera maps the operations onto P/Invoke entry points in one shared library. Open returns
+ * an int, and Poll and Close take an int id, so sessions are tracked by that integer.
+ */
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+using UnityEngine;
+
+namespace App.NativeBridge
+{
+	internal interface ICameraBridge
+	{
+		bool IsSupported { get; }
+		bool IsInitialized { get; }
+		Evtebex.Camera2.CameraDeviceInfo[] GetDevices();
+		RenderTexture CreateTexture(int width, int height, bool linear);
+		int Open(RenderTexture target, Evtebex.Camera2.CameraSettings settings, bool test);
+		void Poll(int id, RenderTexture target, Action<int, int, string, bool> callback);
+		void Close(int id);
+		void ReleaseTexture(RenderTexture texture);
+	}
+
+	internal static class NativeCamera
+	{
+		private const string LibraryName = "EvtebexCamera2";
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_GetRenderEventFunc")]
+		internal static extern IntPtr Evtebex_GetRenderEventFunc();
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_Create")]
+		internal static extern int Evtebex_Create(IntPtr target, int width, int height, string id, int fps, int test);
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_Close")]
+		internal static extern void Evtebex_Close(int id);
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_State")]
+		internal static extern int Evtebex_State(int id);
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_Frames")]
+		internal static extern int Evtebex_Frames(int id);
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_Done")]
+		internal static extern int Evtebex_Done(int id);
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_Error")]
+		internal static extern void Evtebex_Error(int id, StringBuilder output, int length);
+
+		[DllImport(LibraryName, EntryPoint = "Evtebex_Forget")]
+		internal static extern void Evtebex_Forget(int id);
+	}
+}
