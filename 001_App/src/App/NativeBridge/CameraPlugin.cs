@@ -1,8 +1,9 @@
 /*
  * Connects the camera code to a native library. ICameraBridge abstracts listing devices, creating
  * a target RenderTexture, opening a session on it, polling that session and closing it.
- * NativeCamera maps the operations onto P/Invoke entry points in one shared library. Open returns
- * an int, and Poll and Close take an int id, so sessions are tracked by that integer.
+ * NativeCamera maps the operations onto P/Invoke entry points in one shared library.
+ * CreateNativeSession returns an int, and SetFrameCallback and CloseNativeSession take that handle,
+ * so sessions are tracked by that integer.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -13,13 +14,13 @@ namespace App.NativeBridge
 {
 	internal interface ICameraBridge
 	{
-		bool IsSupported { get; }
-		bool IsInitialized { get; }
+		bool CheckSupported();
+		bool IsInitialized();
 		Evtebex.Camera2.CameraDeviceInfo[] GetDevices();
-		RenderTexture CreateTexture(int width, int height, bool linear);
-		int Open(RenderTexture target, Evtebex.Camera2.CameraSettings settings, bool test);
-		void Poll(int id, RenderTexture target, Action<int, int, string, bool> callback);
-		void Close(int id);
+		RenderTexture AllocateTexture(int width, int height, bool diagnosticPattern);
+		int CreateNativeSession(RenderTexture output, Evtebex.Camera2.CameraSettings settings, bool diagnosticPattern);
+		void SetFrameCallback(int handle, RenderTexture texture, Action<int, int, string, bool> callback);
+		void CloseNativeSession(int handle);
 		void ReleaseTexture(RenderTexture texture);
 	}
 

@@ -1,0 +1,54 @@
+/*
+ * Base of the tests that run on the stand-in engine: each test starts the loop afresh with every
+ * setting unset, and quits it at the end. Tests run one at a time, since the engine is one.
+ */
+using System;
+using System.IO;
+using Evtebex.Camera2;
+using UnityEngine;
+using UnityStandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Evtebex.Camera2.Tests
+{
+    public abstract class StandInTest : IDisposable
+    {
+        private static readonly string[] Settings = { "UNITY_GRAPHICS_API", "ANDROID_CAMERA_PERMISSION", "ANDROID_CAMERAS" };
+
+        protected StandInTest()
+        {
+            foreach (var setting in Settings) Environment.SetEnvironmentVariable(setting, null);
+            StandInPlayer.Start();
+        }
+
+        public void Dispose()
+        {
+            StandInPlayer.Quit();
+            foreach (var setting in Settings) Environment.SetEnvironmentVariable(setting, null);
+        }
+
+        protected static void Set(string setting, string value)
+        {
+            Environment.SetEnvironmentVariable(setting, value);
+        }
+
+        /// <summary>
+        /// Points ANDROID_CAMERAS at a new device-list file holding the given JSON array.
+        /// </summary>
+        protected static void WriteCameras(string json)
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, json);
+            Set("ANDROID_CAMERAS", path);
+        }
+
+        protected static EvtebexCamera NewCamera(bool requestPermission = true)
+        {
+            var camera = new GameObject("Camera").AddComponent<EvtebexCamera>();
+            if (requestPermission) camera.RequestPermission(_ => { });
+            return camera;
+        }
+    }
+}
