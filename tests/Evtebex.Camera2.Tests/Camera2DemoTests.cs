@@ -27,10 +27,11 @@ namespace Evtebex.Camera2.Tests
         {
             var panel = DemoPanel.Build();
             StandInPlayer.Frame();
+            WriteCameras("[{\"id\": \"5\", \"lensFacing\": \"back\", \"hardwareLevel\": \"FULL\", \"sizes\": [{\"width\": 640, \"height\": 480}, {\"width\": 1280, \"height\": 720}]}]");
             panel.Refresh.onClick.Invoke();
             string separator = Strings.GetDeviceInfoSeparator();
-            Assert.Equal(new[] { "0" + separator + "back" + separator + "FULL", "1" + separator + "front" + separator + "LIMITED" }, panel.Devices.options.Select(o => o.text));
-            Assert.Equal(3, panel.Resolutions.options.Count);
+            Assert.Equal("5" + separator + "back" + separator + "FULL", Assert.Single(panel.Devices.options).text);
+            Assert.Equal(2, panel.Resolutions.options.Count);
             Assert.Equal(Option(1280, 720, Strings.GetExactSuffix()), Chosen(panel.Resolutions));
         }
 
