@@ -110,7 +110,7 @@ namespace Evtebex.Camera2.Tests
             var texture = (RenderTexture)camera.Texture;
             int stopped = 0;
             camera.Stop(() => stopped++);
-            Assert.Equal(CameraState.Closing, camera.State);
+            Assert.Equal((CameraState.Closing, 0), (camera.State, stopped));
             StandInPlayer.Frames(3);
             Assert.Equal(CameraState.Closed, camera.State);
             Assert.Equal(1, stopped);
