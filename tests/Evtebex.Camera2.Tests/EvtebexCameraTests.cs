@@ -78,7 +78,7 @@ namespace Evtebex.Camera2.Tests
             Assert.Equal((1280, 720), (camera.Width, camera.Height));
             Assert.True(camera.DidUpdateThisFrame);
             StandInPlayer.Frames(30);
-            Assert.True(camera.Fps > 0);
+            Assert.InRange(camera.Fps, 25f, 31f);
         }
 
         [Fact]
