@@ -62,7 +62,7 @@ namespace UnityStandIn
         {
             foreach (var behaviour in Object.Live.OfType<Behaviour>().ToArray())
             {
-                if (behaviour.Awoken && behaviour.isActiveAndEnabled) behaviour.Send(message, arguments);
+                if (behaviour.Running) behaviour.Send(message, arguments);
             }
         }
     }

@@ -90,13 +90,18 @@ namespace UnityEngine
             get => _enabled;
             set
             {
-                bool wasActive = Awoken && isActiveAndEnabled;
+                bool wasActive = Running;
                 _enabled = value;
                 if (wasActive && !value) Send("OnDisable");
             }
         }
 
         public bool isActiveAndEnabled => !Destroyed && _enabled && gameObject.activeSelf;
+
+        /// <summary>
+        /// Awake, active and enabled: the behaviour receives the player loop's messages.
+        /// </summary>
+        internal bool Running => Awoken && isActiveAndEnabled;
 
         internal void Send(string message, params object[] arguments)
         {
@@ -108,7 +113,7 @@ namespace UnityEngine
 
         internal override void OnDestroyed()
         {
-            if (Awoken && isActiveAndEnabled) Send("OnDisable");
+            if (Running) Send("OnDisable");
             if (Awoken) Send("OnDestroy");
             base.OnDestroyed();
         }
