@@ -26,6 +26,8 @@ namespace Evtebex.Camera2.Tests
         public void Dispose()
         {
             StandInPlayer.Quit();
+            string cameras = Environment.GetEnvironmentVariable("ANDROID_CAMERAS");
+            if (cameras != null) File.Delete(cameras);
             foreach (var setting in Settings) Environment.SetEnvironmentVariable(setting, null);
         }
 
@@ -35,7 +37,8 @@ namespace Evtebex.Camera2.Tests
         }
 
         /// <summary>
-        /// Points ANDROID_CAMERAS at a new device-list file holding the given JSON array.
+        /// Points ANDROID_CAMERAS at a new device-list file holding the given JSON array; the file is
+        /// deleted when the test ends.
         /// </summary>
         protected static void WriteCameras(string json)
         {
