@@ -2,9 +2,15 @@
  * Stand-in of the native camera library EvtebexCamera2 (the Android device's camera cannot run
  * here). It keeps camera sessions by handle and moves them through their states as the engine's
  * render events arrive: 1 opening, 2 streaming (one frame per render event), 3 closing, and 0 once
- * done. The stand-in camera never fails, so a session's error message is always empty.
+ * done. A camera session reports the text of the setting ANDROID_CAMERA_MESSAGE, read when it is
+ * created, from the render event that starts streaming; a text without the warning prefix is a
+ * failure, and the camera then closes the session itself. Unset or empty, no message is reported.
  */
 #include <stdlib.h>
+#include <string.h>
+
+/* The same text as App.Text.StringTable.GetString30. */
+#define WARNING_PREFIX "WARNING: "
 
 typedef struct Session
 {
@@ -12,6 +18,8 @@ typedef struct Session
     int state;
     int frames;
     int done;
+    char *message;
+    int reported;
     struct Session *next;
 } Session;
 
@@ -34,18 +42,26 @@ int Evtebex_Create(void *target, int width, int height, const char *id, int fps,
     if (!session) return 0;
     session->handle = ++last_handle;
     session->state = 1;
+    const char *message = getenv("ANDROID_CAMERA_MESSAGE");
+    if (!test && message && *message) session->message = strdup(message);
     session->next = sessions;
     sessions = session;
     return session->handle;
 }
 
-/* The render event: opening starts streaming with the first frame, streaming adds one frame, and
- * closing ends the session. */
+/* The render event: opening starts streaming with the first frame and reports the message, streaming
+ * adds one frame, and closing ends the session. */
 static void on_render_event(int handle)
 {
     Session *session = find(handle);
     if (!session || session->done) return;
-    if (session->state == 1) { session->state = 2; session->frames = 1; }
+    if (session->state == 1)
+    {
+        session->state = 2;
+        session->frames = 1;
+        session->reported = session->message != NULL;
+        if (session->reported && strncmp(session->message, WARNING_PREFIX, strlen(WARNING_PREFIX)) != 0) session->state = 3;
+    }
     else if (session->state == 2) session->frames++;
     else if (session->state == 3) { session->state = 0; session->done = 1; }
 }
@@ -79,9 +95,14 @@ int Evtebex_Done(int handle)
     return !session || session->done;
 }
 
+/* Writes the reported message, cut to length - 1 characters and terminated, or an empty string. */
 void Evtebex_Error(int handle, char *output, int length)
 {
-    if (output && length > 0) output[0] = '\0';
+    if (!output || length < 1) return;
+    Session *session = find(handle);
+    const char *message = session && session->reported ? session->message : "";
+    strncpy(output, message, length - 1);
+    output[length - 1] = '\0';
 }
 
 void Evtebex_Forget(int handle)
@@ -91,5 +112,6 @@ void Evtebex_Forget(int handle)
     if (!*link) return;
     Session *session = *link;
     *link = session->next;
+    free(session->message);
     free(session);
 }

@@ -174,6 +174,27 @@ namespace Evtebex.Camera2.Tests
         }
 
         [Fact]
+        public void CameraMessages_WarnOnceOrFailTheOpen()
+        {
+            Set("ANDROID_CAMERA_MESSAGE", StringTable.GetString30() + "low light");
+            var camera = NewCamera();
+            int errors = 0;
+            camera.ErrorOccurred += _ => errors++;
+            camera.Play(Settings());
+            StandInPlayer.Frames(30);
+            Assert.Equal((StringTable.GetString31(), 1, CameraState.Opened), (camera.LastError.Code, errors, camera.State));
+            camera.Stop();
+            StandInPlayer.Frames(3);
+            Set("ANDROID_CAMERA_MESSAGE", "lens blocked");
+            CameraError error = null;
+            Assert.True(camera.Play(Settings(), (success, failure) => error = success ? null : failure));
+            StandInPlayer.Frames(3);
+            Assert.Equal((StringTable.GetString32(), "lens blocked"), (error.Code, error.Message));
+            Assert.Equal(CameraState.Error, camera.State);
+            Assert.False(camera.IsBusy);
+        }
+
+        [Fact]
         public void LosingTheTexture_FailsAndClosesTheSession()
         {
             var camera = OpenedCamera();

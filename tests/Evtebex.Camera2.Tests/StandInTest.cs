@@ -4,6 +4,7 @@
  */
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using Evtebex.Camera2;
 using UnityEngine;
 using UnityStandIn;
@@ -15,11 +16,11 @@ namespace Evtebex.Camera2.Tests
 {
     public abstract class StandInTest : IDisposable
     {
-        private static readonly string[] Settings = { "UNITY_GRAPHICS_API", "ANDROID_CAMERA_PERMISSION", "ANDROID_CAMERAS" };
+        private static readonly string[] Settings = { "UNITY_GRAPHICS_API", "ANDROID_CAMERA_PERMISSION", "ANDROID_CAMERAS", "ANDROID_CAMERA_MESSAGE" };
 
         protected StandInTest()
         {
-            foreach (var setting in Settings) Environment.SetEnvironmentVariable(setting, null);
+            foreach (var setting in Settings) Set(setting, null);
             StandInPlayer.Start();
         }
 
@@ -28,12 +29,24 @@ namespace Evtebex.Camera2.Tests
             StandInPlayer.Quit();
             string cameras = Environment.GetEnvironmentVariable("ANDROID_CAMERAS");
             if (cameras != null) File.Delete(cameras);
-            foreach (var setting in Settings) Environment.SetEnvironmentVariable(setting, null);
+            foreach (var setting in Settings) Set(setting, null);
         }
 
+        [DllImport("libc", EntryPoint = "setenv")]
+        private static extern int SetNative(string name, string value, int overwrite);
+
+        [DllImport("libc", EntryPoint = "unsetenv")]
+        private static extern int UnsetNative(string name);
+
+        /// <summary>
+        /// Sets the setting for the C# stand-ins and, since .NET keeps its own copy of the
+        /// environment, for the native library too.
+        /// </summary>
         protected static void Set(string setting, string value)
         {
             Environment.SetEnvironmentVariable(setting, value);
+            if (value == null) UnsetNative(setting);
+            else SetNative(setting, value, 1);
         }
 
         /// <summary>
