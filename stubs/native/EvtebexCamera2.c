@@ -19,7 +19,6 @@ typedef struct Session
     int frames;
     int done;
     char *message;
-    int reported;
     struct Session *next;
 } Session;
 
@@ -59,8 +58,7 @@ static void on_render_event(int handle)
     {
         session->state = 2;
         session->frames = 1;
-        session->reported = session->message != NULL;
-        if (session->reported && strncmp(session->message, WARNING_PREFIX, strlen(WARNING_PREFIX)) != 0) session->state = 3;
+        if (session->message && strncmp(session->message, WARNING_PREFIX, strlen(WARNING_PREFIX)) != 0) session->state = 3;
     }
     else if (session->state == 2) session->frames++;
     else if (session->state == 3) { session->state = 0; session->done = 1; }
@@ -95,12 +93,13 @@ int Evtebex_Done(int handle)
     return !session || session->done;
 }
 
-/* Writes the reported message, cut to length - 1 characters and terminated, or an empty string. */
+/* Writes the message once streaming has started (a first frame is counted), cut to length - 1
+ * characters and terminated, or an empty string. */
 void Evtebex_Error(int handle, char *output, int length)
 {
     if (!output || length < 1) return;
     Session *session = find(handle);
-    const char *message = session && session->reported ? session->message : "";
+    const char *message = session && session->frames && session->message ? session->message : "";
     strncpy(output, message, length - 1);
     output[length - 1] = '\0';
 }
