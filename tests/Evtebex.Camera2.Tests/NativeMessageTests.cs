@@ -16,6 +16,7 @@ namespace Evtebex.Camera2.Tests
         {
             public int Handle = 5;
             public int Closes;
+            public bool FailRegistration;
             public Action<int, int, string, bool> Callback;
 
             public bool CheckSupported() => true;
@@ -23,7 +24,7 @@ namespace Evtebex.Camera2.Tests
             public CameraDeviceInfo[] GetDevices() => new[] { new CameraDeviceInfo { id = "0", sizes = new[] { new CameraResolution { width = 1280, height = 720 } } } };
             public RenderTexture AllocateTexture(int width, int height, bool diagnosticPattern) => new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
             public int CreateNativeSession(RenderTexture output, CameraSettings settings, bool diagnosticPattern) => Handle;
-            public void SetFrameCallback(int handle, RenderTexture texture, Action<int, int, string, bool> callback) => Callback = callback;
+            public void SetFrameCallback(int handle, RenderTexture texture, Action<int, int, string, bool> callback) => Callback = FailRegistration ? throw new InvalidOperationException() : callback;
             public void CloseNativeSession(int handle) => Closes++;
             public void ReleaseTexture(RenderTexture texture) => texture.Release();
         }
@@ -77,13 +78,18 @@ namespace Evtebex.Camera2.Tests
         }
 
         [Fact]
-        public void AZeroHandle_FailsTheOpen_AndTheBridgeCannotChangeWhileLive()
+        public void AZeroHandleOrAFailedRegistration_FailsTheOpen_AndTheBridgeCannotChangeWhileLive()
         {
             _bridge.Handle = 0;
             Assert.False(Open());
             Assert.Equal(StringTable.GetString29(), _openError.Code);
             Assert.Null(_controller.Texture);
             _bridge.Handle = 5;
+            _bridge.FailRegistration = true;
+            Assert.False(Open());
+            Assert.Equal(1, _bridge.Closes);
+            Assert.False(_controller.IsBusy);
+            _bridge.FailRegistration = false;
             Assert.True(Open());
             Assert.Throws<InvalidOperationException>(() => _controller.SetNativeBackend(new TestBridge()));
         }

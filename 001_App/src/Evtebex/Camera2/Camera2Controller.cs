@@ -19,7 +19,7 @@ public sealed class Camera2Controller : MonoBehaviour
 {
     /// <summary>
     /// Zero means no session; otherwise it holds the value from CreateNativeSession until the
-    /// native callback reports the session closed.
+    /// native callback reports the session closed, or until Open fails after creating it.
     /// </summary>
     private int _handle;
     private bool _suspended;
@@ -322,11 +322,13 @@ public sealed class Camera2Controller : MonoBehaviour
         }
         catch (Exception exception)
         {
-            // When a handle exists the session is closed natively; otherwise only the texture was
-            // allocated, so it is released and the field cleared.
+            // When a handle exists the session is closed natively and the handle cleared, since no
+            // closed report can follow; otherwise only the texture was allocated, so it is released
+            // and the field cleared.
             if (_handle != 0)
             {
                 GetNativeBackend().CloseNativeSession(_handle);
+                _handle = 0;
             }
             else if (_texture != null)
             {
