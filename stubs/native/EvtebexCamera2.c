@@ -9,7 +9,7 @@
 #include <stdlib.h>
 #include <string.h>
 
-/* The same text as App.Text.StringTable.GetString30. */
+/* The same text as App.Text.StringTable.GetWarningPrefix. */
 #define WARNING_PREFIX "WARNING: "
 
 typedef struct Session

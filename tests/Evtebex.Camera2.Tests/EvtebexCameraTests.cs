@@ -34,7 +34,7 @@ namespace Evtebex.Camera2.Tests
             var camera = NewCamera();
             Assert.False(camera.IsSupported);
             Assert.False(camera.Play(Settings()));
-            Assert.Equal(StringTable.GetString17(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetUnsupportedCode(), camera.LastError.Code);
             Assert.Equal(CameraState.Error, camera.State);
         }
 
@@ -50,7 +50,7 @@ namespace Evtebex.Camera2.Tests
             camera.RequestPermission(granted => answer = granted);
             Assert.False(answer);
             Assert.False(camera.Play(Settings()));
-            Assert.Equal(StringTable.GetString20(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetNoPermissionCode(), camera.LastError.Code);
         }
 
         [Fact]
@@ -86,9 +86,9 @@ namespace Evtebex.Camera2.Tests
         {
             var camera = NewCamera();
             Assert.False(camera.Play(Settings(width: 0)));
-            Assert.Equal(StringTable.GetString18(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetInvalidSettingsCode(), camera.LastError.Code);
             Assert.False(camera.Play(Settings("9")));
-            Assert.Equal(StringTable.GetString22(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetUnknownCameraCode(), camera.LastError.Code);
             Assert.Throws<ArgumentException>(() => Camera2Provider.GetResolutions("9"));
         }
 
@@ -97,7 +97,7 @@ namespace Evtebex.Camera2.Tests
         {
             var camera = NewCamera();
             Assert.False(camera.Play(Settings("1", 1920, 1080, fallback: false)));
-            Assert.Equal(StringTable.GetString26(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetResolutionUnavailableCode(), camera.LastError.Code);
             Assert.True(camera.Play(Settings("1", 1920, 1080)));
             StandInPlayer.Frames(2);
             Assert.Equal((1280, 720), (camera.Width, camera.Height));
@@ -124,7 +124,7 @@ namespace Evtebex.Camera2.Tests
             CameraError error = null;
             camera.Play(Settings(), (success, failure) => error = failure);
             camera.Stop();
-            Assert.Equal(StringTable.GetString33(), error.Code);
+            Assert.Equal(StringTable.GetCancelledCode(), error.Code);
         }
 
         [Fact]
@@ -147,7 +147,7 @@ namespace Evtebex.Camera2.Tests
             camera.Release();
             StandInPlayer.Frames(3);
             Assert.False(camera.Play(Settings()));
-            Assert.Equal(StringTable.GetString11(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetReleasedCode(), camera.LastError.Code);
             Assert.Equal(0, events);
         }
 
@@ -156,7 +156,7 @@ namespace Evtebex.Camera2.Tests
         {
             var camera = OpenedCamera();
             Assert.False(camera.Play(Settings()));
-            Assert.Equal(StringTable.GetString13(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetBusyCode(), camera.LastError.Code);
             Assert.Equal(CameraState.Opened, camera.State);
         }
 
@@ -168,7 +168,7 @@ namespace Evtebex.Camera2.Tests
             StandInPlayer.Frames(3);
             Assert.Equal(CameraState.Closed, camera.State);
             Assert.False(camera.Play(Settings()));
-            Assert.Equal(StringTable.GetString15(), camera.LastError.Code);
+            Assert.Equal(StringTable.GetSuspendedCode(), camera.LastError.Code);
             StandInPlayer.Pause(false);
             Assert.True(camera.Play(Settings()));
         }
@@ -176,20 +176,20 @@ namespace Evtebex.Camera2.Tests
         [Fact]
         public void CameraMessages_WarnOnceOrFailTheOpen()
         {
-            Set("ANDROID_CAMERA_MESSAGE", StringTable.GetString30() + "low light");
+            Set("ANDROID_CAMERA_MESSAGE", StringTable.GetWarningPrefix() + "low light");
             var camera = NewCamera();
             int errors = 0;
             camera.ErrorOccurred += _ => errors++;
             camera.Play(Settings());
             StandInPlayer.Frames(30);
-            Assert.Equal((StringTable.GetString31(), 1, CameraState.Opened), (camera.LastError.Code, errors, camera.State));
+            Assert.Equal((StringTable.GetNativeWarningCode(), 1, CameraState.Opened), (camera.LastError.Code, errors, camera.State));
             camera.Stop();
             StandInPlayer.Frames(3);
             Set("ANDROID_CAMERA_MESSAGE", "lens blocked");
             CameraError error = null;
             Assert.True(camera.Play(Settings(), (success, failure) => error = success ? null : failure));
             StandInPlayer.Frames(3);
-            Assert.Equal((StringTable.GetString32(), "lens blocked"), (error.Code, error.Message));
+            Assert.Equal((StringTable.GetNativeFailureCode(), "lens blocked"), (error.Code, error.Message));
             Assert.Equal(CameraState.Error, camera.State);
             Assert.False(camera.IsBusy);
         }
@@ -200,7 +200,7 @@ namespace Evtebex.Camera2.Tests
             var camera = OpenedCamera();
             ((RenderTexture)camera.Texture).Release();
             StandInPlayer.Frames(3);
-            Assert.Equal(StringTable.GetString40(), camera.LastError.Message);
+            Assert.Equal(StringTable.GetTextureLostMessage(), camera.LastError.Message);
             Assert.Equal(CameraState.Error, camera.State);
             Assert.False(camera.IsBusy);
         }

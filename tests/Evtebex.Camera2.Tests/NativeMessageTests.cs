@@ -50,15 +50,15 @@ namespace Evtebex.Camera2.Tests
         public void Warnings_AreRecordedOnce_FailuresFailTheOpen_AndTheCloseLeavesError()
         {
             Assert.True(Open());
-            string warning = StringTable.GetString30() + "low light";
+            string warning = StringTable.GetWarningPrefix() + "low light";
             _bridge.Callback(1, 0, warning, false);
             _bridge.Callback(1, 0, warning, false);
             Assert.Equal(1, _errors);
-            Assert.Equal(StringTable.GetString31(), _controller.LastError.Code);
+            Assert.Equal(StringTable.GetNativeWarningCode(), _controller.LastError.Code);
             Assert.Equal(CameraState.Opening, _controller.State);
             _bridge.Callback(1, 0, "device lost", false);
             Assert.Equal(CameraState.Error, _controller.State);
-            Assert.Equal(StringTable.GetString32(), _openError.Code);
+            Assert.Equal(StringTable.GetNativeFailureCode(), _openError.Code);
             _bridge.Callback(0, 0, "device lost", true);
             Assert.Equal(CameraState.Error, _controller.State);
             Assert.False(_controller.IsBusy);
@@ -82,7 +82,7 @@ namespace Evtebex.Camera2.Tests
         {
             _bridge.Handle = 0;
             Assert.False(Open());
-            Assert.Equal(StringTable.GetString29(), _openError.Code);
+            Assert.Equal(StringTable.GetOpenFailedCode(), _openError.Code);
             Assert.Null(_controller.Texture);
             _bridge.Handle = 5;
             _bridge.FailRegistration = true;

@@ -42,7 +42,7 @@ namespace App.NativeBridge
         {
             if (instance == null)
             {
-                var go = new GameObject(StringTable.GetString39());
+                var go = new GameObject(StringTable.GetRenderPumpName());
                 DontDestroyOnLoad(go);
                 instance = go.AddComponent<NativeRenderPump>();
                 instance.renderEventFunction = NativeCamera.Evtebex_GetRenderEventFunc();
@@ -83,7 +83,7 @@ namespace App.NativeBridge
                 // then on it replaces the native text in the callback.
                 if (!done && play.errorMessage == null && !RenderTextureUtil.IsValidSize(play.renderTexture, play.width, play.height))
                 {
-                    play.errorMessage = StringTable.GetString40();
+                    play.errorMessage = StringTable.GetTextureLostMessage();
                     NativeCamera.Evtebex_Close(play.handle);
                 }
                 var sb = play.messageBuilder;

@@ -17,13 +17,13 @@ namespace App.NativeBridge
         {
             var texture = new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear)
             {
-                name = persistentMemory ? StringTable.GetString42() : StringTable.GetString41(),
+                name = persistentMemory ? StringTable.GetDiagnosticTextureName() : StringTable.GetCameraTextureName(),
                 antiAliasing = 1,
                 useMipMap = false
             };
             // If allocation fails or throws, the texture is released and destroyed before the
             // exception propagates.
-            try { if (!texture.Create()) throw new InvalidOperationException(StringTable.GetString43()); return texture; }
+            try { if (!texture.Create()) throw new InvalidOperationException(StringTable.GetTextureNotCreatedMessage()); return texture; }
             catch { ReleaseTexture(texture); throw; }
         }
 

@@ -77,7 +77,7 @@ namespace App.NativeBridge
         /// </summary>
         public CameraDeviceInfo[] GetDevices()
         {
-            if (!IsSupported) throw new PlatformNotSupportedException(StringTable.GetString44());
+            if (!IsSupported) throw new PlatformNotSupportedException(StringTable.GetWebCamDevicesUnsupportedMessage());
             var devices = WebCamTexture.devices;
             var result = new CameraDeviceInfo[devices.Length];
             for (int i = 0; i < devices.Length; i++)
@@ -85,8 +85,8 @@ namespace App.NativeBridge
                 result[i] = new CameraDeviceInfo
                 {
                     id = devices[i].name,
-                    lensFacing = devices[i].isFrontFacing ? StringTable.GetString46() : StringTable.GetString45(),
-                    hardwareLevel = StringTable.GetString47(),
+                    lensFacing = devices[i].isFrontFacing ? StringTable.GetFrontFacing() : StringTable.GetBackFacing(),
+                    hardwareLevel = StringTable.GetExternalHardwareLevel(),
                     sizes = new CameraResolution[0]
                 };
             }
@@ -120,14 +120,14 @@ namespace App.NativeBridge
         /// </summary>
         public bool Play(CameraSettings settings, Action<bool, CameraError> completed = null)
         {
-            if (isDisposed) return Fail(StringTable.GetString11(), StringTable.GetString48(), completed);
-            if (!IsSupported) return Fail(StringTable.GetString17(), StringTable.GetString49(), completed);
+            if (isDisposed) return Fail(StringTable.GetReleasedCode(), StringTable.GetWebCamReleasedMessage(), completed);
+            if (!IsSupported) return Fail(StringTable.GetUnsupportedCode(), StringTable.GetWebCamUnsupportedMessage(), completed);
             // This rejection reaches Fail with IsBusy true, so the running session's state is not
             // switched to Error.
-            if (IsBusy || active != null && active.IsBusy) return Fail(StringTable.GetString13(), StringTable.GetString50(), completed);
-            if (IsStarting) return Fail(StringTable.GetString15(), StringTable.GetString51(), completed);
+            if (IsBusy || active != null && active.IsBusy) return Fail(StringTable.GetBusyCode(), StringTable.GetWebCamBusyMessage(), completed);
+            if (IsStarting) return Fail(StringTable.GetSuspendedCode(), StringTable.GetWebCamStartingMessage(), completed);
             if (settings == null || string.IsNullOrEmpty(settings.CameraId) || settings.Width <= 0 || settings.Height <= 0 || settings.TargetFps <= 0)
-                return Fail(StringTable.GetString18(), StringTable.GetString52(), completed);
+                return Fail(StringTable.GetInvalidSettingsCode(), StringTable.GetWebCamInvalidSettingsMessage(), completed);
 
             try
             {
@@ -138,7 +138,7 @@ namespace App.NativeBridge
                 {
                     if (device.id == settings.CameraId) exists = true;
                 }
-                if (!exists) return Fail(StringTable.GetString22(), StringTable.GetString53(), completed);
+                if (!exists) return Fail(StringTable.GetUnknownCameraCode(), StringTable.GetUnknownWebCamMessage(), completed);
                 device = new WebCamTexture(settings.CameraId, settings.Width, settings.Height, settings.TargetFps);
                 device.Play();
             }
@@ -147,7 +147,7 @@ namespace App.NativeBridge
                 // A texture created before the exception is stopped and destroyed here, so IsBusy
                 // does not stay true.
                 Dispose();
-                return Fail(StringTable.GetString29(), exception.Message, completed);
+                return Fail(StringTable.GetOpenFailedCode(), exception.Message, completed);
             }
 
             active = this;
@@ -182,7 +182,7 @@ namespace App.NativeBridge
                 // receiving 1280x720 fails on that first frame.
                 if (!allowsFallback && (device.width != requestedResolution.width || device.height != requestedResolution.height))
                 {
-                    Fail(StringTable.GetString26(), StringTable.GetString54());
+                    Fail(StringTable.GetResolutionUnavailableCode(), StringTable.GetWebCamResolutionMessage());
                     return;
                 }
                 renderedFrameCount = Time.frameCount;
@@ -204,7 +204,7 @@ namespace App.NativeBridge
             if (device == null) return;
             // More than 15 seconds without an accepted frame fails the session, with a code that
             // depends on whether it had opened.
-            if (now - nextWatchdogTime > 15) Fail(State == CameraState.Opening ? StringTable.GetString56() : StringTable.GetString55(), StringTable.GetString57());
+            if (now - nextWatchdogTime > 15) Fail(State == CameraState.Opening ? StringTable.GetOpenTimeoutCode() : StringTable.GetFramesStoppedCode(), StringTable.GetNoFrameMessage());
             else if (now - nextFpsTime >= 1)
             {
                 // Example: 30 frames counted over a window of 1.25 seconds give an Fps of 24.
@@ -226,7 +226,7 @@ namespace App.NativeBridge
             Fps = 0;
             renderedFrameCount = -1;
             SetState(CameraState.Closed);
-            InvokeCallback(() => pending?.Invoke(false, new CameraError(StringTable.GetString33(), StringTable.GetString58())));
+            InvokeCallback(() => pending?.Invoke(false, new CameraError(StringTable.GetCancelledCode(), StringTable.GetStopRequestedMessage())));
             InvokeCallback(completed);
         }
 

@@ -94,7 +94,7 @@ public sealed class Camera2Controller : MonoBehaviour
     {
         if (_handle != 0)
         {
-            throw new InvalidOperationException(StringTable.GetString09());
+            throw new InvalidOperationException(StringTable.GetBackendLiveMessage());
         }
 
         _provider = backend;
@@ -161,7 +161,7 @@ public sealed class Camera2Controller : MonoBehaviour
             }
         }
 
-        throw new ArgumentException(StringTable.GetString02() + cameraId, StringTable.GetString03());
+        throw new ArgumentException(StringTable.GetUnknownCameraIdMessage() + cameraId, StringTable.GetCameraIdParameter());
     }
 
     public bool Open(CameraSettings settings)
@@ -180,7 +180,7 @@ public sealed class Camera2Controller : MonoBehaviour
     /// </summary>
     public bool OpenDiagnosticPattern()
     {
-        return Open(new CameraSettings { CameraId = StringTable.GetString10(), Width = 640, Height = 480 }, true, null);
+        return Open(new CameraSettings { CameraId = StringTable.GetDiagnosticPatternId(), Width = 640, Height = 480 }, true, null);
     }
 
     /// <summary>
@@ -201,24 +201,24 @@ public sealed class Camera2Controller : MonoBehaviour
         // state of a session still shutting down untouched.
         if (_released)
         {
-            return Fail(StringTable.GetString11(), StringTable.GetString12(), completed, _handle == 0);
+            return Fail(StringTable.GetReleasedCode(), StringTable.GetReleasedMessage(), completed, _handle == 0);
         }
 
         // A second open while a session exists fails without changing the state, so the running
         // session keeps its reported state.
         if (_handle != 0)
         {
-            return Fail(StringTable.GetString13(), StringTable.GetString14(), completed, false);
+            return Fail(StringTable.GetBusyCode(), StringTable.GetBusyMessage(), completed, false);
         }
 
         if (_pauseOwned || IsSuspended() || !base.isActiveAndEnabled)
         {
-            return Fail(StringTable.GetString15(), StringTable.GetString16(), completed, true);
+            return Fail(StringTable.GetSuspendedCode(), StringTable.GetSuspendedMessage(), completed, true);
         }
 
         if (!GetNativeBackend().CheckSupported())
         {
-            return Fail(StringTable.GetString17(), Camera2Provider.UnavailableReason, completed, true);
+            return Fail(StringTable.GetUnsupportedCode(), Camera2Provider.UnavailableReason, completed, true);
         }
 
         // The camera id must be non-empty and width, height and target fps at least 1; for
@@ -229,12 +229,12 @@ public sealed class Camera2Controller : MonoBehaviour
             settings.Height < 1 ||
             settings.TargetFps < 1)
         {
-            return Fail(StringTable.GetString18(), StringTable.GetString19(), completed, true);
+            return Fail(StringTable.GetInvalidSettingsCode(), StringTable.GetInvalidSettingsMessage(), completed, true);
         }
 
         if (!proceduralTestPattern && !GetNativeBackend().IsInitialized())
         {
-            return Fail(StringTable.GetString20(), StringTable.GetString21(), completed, true);
+            return Fail(StringTable.GetNoPermissionCode(), StringTable.GetNoPermissionMessage(), completed, true);
         }
 
         try
@@ -257,7 +257,7 @@ public sealed class Camera2Controller : MonoBehaviour
 
                 if (device == null)
                 {
-                    return Fail(StringTable.GetString22(), StringTable.GetString23() + settings.CameraId, completed, true);
+                    return Fail(StringTable.GetUnknownCameraCode(), StringTable.GetUnknownCameraMessage() + settings.CameraId, completed, true);
                 }
 
                 // The nearest supported size is chosen. With AllowResolutionFallback false,
@@ -266,13 +266,13 @@ public sealed class Camera2Controller : MonoBehaviour
                 selected = device.SelectResolution(settings.Width, settings.Height);
                 if (selected == null)
                 {
-                    return Fail(StringTable.GetString24(), StringTable.GetString25(), completed, true);
+                    return Fail(StringTable.GetNoResolutionCode(), StringTable.GetNoResolutionMessage(), completed, true);
                 }
 
                 if (!settings.AllowResolutionFallback &&
                     (selected.width != settings.Width || selected.height != settings.Height))
                 {
-                    return Fail(StringTable.GetString26(), StringTable.GetString27(), completed, true);
+                    return Fail(StringTable.GetResolutionUnavailableCode(), StringTable.GetResolutionUnavailableMessage(), completed, true);
                 }
             }
 
@@ -298,7 +298,7 @@ public sealed class Camera2Controller : MonoBehaviour
             // A zero handle counts as failure and goes to the catch block below.
             if (_handle == 0)
             {
-                throw new InvalidOperationException(StringTable.GetString28());
+                throw new InvalidOperationException(StringTable.GetNoSessionHandleMessage());
             }
 
             _failedOpen = false;
@@ -337,7 +337,7 @@ public sealed class Camera2Controller : MonoBehaviour
             }
 
             _completion = null;
-            return Fail(StringTable.GetString29(), exception.Message, completed, true);
+            return Fail(StringTable.GetOpenFailedCode(), exception.Message, completed, true);
         }
     }
 
@@ -362,25 +362,25 @@ public sealed class Camera2Controller : MonoBehaviour
             _frameChangedThisFrame = Time.frameCount;
         }
 
-        // Messages starting with the table prefix are recorded as errors without changing state,
+        // Messages starting with the warning prefix are recorded as errors without changing state,
         // and an immediate repeat of the same message is not reported again.
         if (!string.IsNullOrEmpty(message) &&
-            message.StartsWith(StringTable.GetString30()) &&
+            message.StartsWith(StringTable.GetWarningPrefix()) &&
             message != _lastNativeError)
         {
             _lastNativeError = message;
-            RecordError(new CameraError(StringTable.GetString31(), message), false);
+            RecordError(new CameraError(StringTable.GetNativeWarningCode(), message), false);
         }
 
         // Any other non-empty message fails the session: the first one sets Error and completes
         // the pending open with false, and later ones are ignored until the next open.
         if (!string.IsNullOrEmpty(message) &&
-            !message.StartsWith(StringTable.GetString30()) &&
+            !message.StartsWith(StringTable.GetWarningPrefix()) &&
             !_failedOpen &&
             !_nativeStopping)
         {
             _failedOpen = true;
-            var error = new CameraError(StringTable.GetString32(), message);
+            var error = new CameraError(StringTable.GetNativeFailureCode(), message);
             Action<bool, CameraError> callback = _completion;
             _completion = null;
             // this != null is Unity's destroyed-object check; a destroyed or released controller
@@ -417,7 +417,7 @@ public sealed class Camera2Controller : MonoBehaviour
                 SetState(_failedOpen ? CameraState.Error : CameraState.Closed);
             }
 
-            SafeInvoke(callback, false, new CameraError(StringTable.GetString33(), StringTable.GetString34()));
+            SafeInvoke(callback, false, new CameraError(StringTable.GetCancelledCode(), StringTable.GetClosedBeforeOpenedMessage()));
             foreach (Action pendingCallback in callbacks)
             {
                 SafeInvoke(pendingCallback);
@@ -502,7 +502,7 @@ public sealed class Camera2Controller : MonoBehaviour
 
         GetNativeBackend().CloseNativeSession(_handle);
         SetState(CameraState.Closing);
-        Publish(false, new CameraError(StringTable.GetString33(), StringTable.GetString35()));
+        Publish(false, new CameraError(StringTable.GetCancelledCode(), StringTable.GetCloseRequestedMessage()));
     }
 
     /// <summary>

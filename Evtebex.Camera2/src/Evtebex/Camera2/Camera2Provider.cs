@@ -18,9 +18,9 @@ public static class Camera2Provider
 {
     public static bool IsSupported => SystemInfo.graphicsDeviceType == GraphicsDeviceType.OpenGLES3;
 
-    public static string UnavailableReason => StringTable.GetString00();
+    public static string UnavailableReason => StringTable.GetUnavailableReason();
 
-    public static bool HasPermission => Permission.HasUserAuthorizedPermission(StringTable.GetString01());
+    public static bool HasPermission => Permission.HasUserAuthorizedPermission(StringTable.GetCameraPermission());
 
     /// <summary>
     /// Fetches the full device list on every call and throws ArgumentException when no device id
@@ -37,14 +37,14 @@ public static class Camera2Provider
             }
         }
 
-        throw new ArgumentException(StringTable.GetString02() + cameraId, StringTable.GetString03());
+        throw new ArgumentException(StringTable.GetUnknownCameraIdMessage() + cameraId, StringTable.GetCameraIdParameter());
     }
 
     public static void RequestPermission(Action<bool> callback)
     {
         // An already granted permission answers synchronously with true, without showing a
         // request.
-        if (Permission.HasUserAuthorizedPermission(StringTable.GetString01()))
+        if (Permission.HasUserAuthorizedPermission(StringTable.GetCameraPermission()))
         {
             callback?.Invoke(true);
             return;
@@ -67,7 +67,7 @@ public static class Camera2Provider
         callbacks.PermissionGranted += _ => publish(true);
         callbacks.PermissionDenied += _ => publish(false);
         callbacks.PermissionDeniedAndDontAskAgain += _ => publish(false);
-        Permission.RequestUserPermission(StringTable.GetString01(), callbacks);
+        Permission.RequestUserPermission(StringTable.GetCameraPermission(), callbacks);
     }
 
     public static CameraDeviceInfo[] GetDevices()
@@ -80,8 +80,8 @@ public static class Camera2Provider
         // Rendering setup runs first, so the activity has been handed to the plug-in before it is
         // asked for devices.
         InitializeNativeRendering();
-        using var plugin = new AndroidJavaClass(StringTable.GetString04());
-        var wrapper = JsonUtility.FromJson<DeviceListPayload>(plugin.CallStatic<string>(StringTable.GetString05()));
+        using var plugin = new AndroidJavaClass(StringTable.GetPluginClass());
+        var wrapper = JsonUtility.FromJson<DeviceListPayload>(plugin.CallStatic<string>(StringTable.GetDevicesJsonMethod()));
         // A payload without a devices array gives an empty array rather than null.
         return wrapper.devices ?? Array.Empty<CameraDeviceInfo>();
     }
@@ -89,10 +89,10 @@ public static class Camera2Provider
     internal static void InitializeNativeRendering()
     {
         NativeCamera.Evtebex_GetRenderEventFunc();
-        using var unityPlayer = new AndroidJavaClass(StringTable.GetString06());
-        using var activity = unityPlayer.GetStatic<AndroidJavaObject>(StringTable.GetString07());
-        using var plugin = new AndroidJavaClass(StringTable.GetString04());
-        plugin.CallStatic(StringTable.GetString08(), activity);
+        using var unityPlayer = new AndroidJavaClass(StringTable.GetUnityPlayerClass());
+        using var activity = unityPlayer.GetStatic<AndroidJavaObject>(StringTable.GetCurrentActivityField());
+        using var plugin = new AndroidJavaClass(StringTable.GetPluginClass());
+        plugin.CallStatic(StringTable.GetInitializeMethod(), activity);
     }
 
     /// <summary>

@@ -22,7 +22,7 @@ namespace Evtebex.Camera2
 
         public override string ToString()
         {
-            return Code + StringTable.GetString38() + Message;
+            return Code + StringTable.GetErrorSeparator() + Message;
         }
     }
 }

@@ -31,7 +31,7 @@ public sealed class CameraResolution
 
     public override string ToString()
     {
-        return width.ToString() + StringTable.GetString36() + height;
+        return width.ToString() + StringTable.GetResolutionSeparator() + height;
     }
 }
 
@@ -101,7 +101,7 @@ public sealed class CameraDeviceInfo
     {
         if (width < 1 || height < 1)
         {
-            throw new ArgumentOutOfRangeException(StringTable.GetString37());
+            throw new ArgumentOutOfRangeException(StringTable.GetWidthParameter());
         }
 
         CameraResolution selected = null;
