@@ -235,11 +235,11 @@ namespace Evtebex.Camera2.Samples {
             if (m_ratioFitter != null) m_ratioFitter.aspectRatio = (float)m_camera.Texture.width / m_camera.Texture.height;
         }
 
-        private void OnPermissionResult(bool alreadyGranted) {
+        private void OnPermissionResult(bool granted) {
             // Unity's overloaded comparison makes this true once the component is destroyed, so a
             // late callback does nothing.
             if (this == null) return;
-            if (!alreadyGranted) { AppendError(Localization.StringTable.GetPermissionDeniedMessage()); return; }
+            if (!granted) { AppendError(Localization.StringTable.GetPermissionDeniedMessage()); return; }
             // Any exception while listing devices or filling the dropdowns is logged instead of
             // escaping the callback.
             try {
@@ -256,9 +256,9 @@ namespace Evtebex.Camera2.Samples {
             } catch (Exception e) { AppendError(e.Message); }
         }
 
-        private void OnOpenResult(bool granted, CameraError error) {
+        private void OnOpenResult(bool success, CameraError error) {
             if (this == null) return;
-            AppendError(!granted ? Localization.StringTable.GetErrorPrefix() + error : Localization.StringTable.GetPlaySuccessMessage());
+            AppendError(!success ? Localization.StringTable.GetErrorPrefix() + error : Localization.StringTable.GetPlaySuccessMessage());
         }
     }
 }
