@@ -20,14 +20,14 @@ namespace App.NativeBridge
         /// start while this one is busy; cleared by Dispose and when play mode starts.
         /// </summary>
         private static WebCameraDevice active;
-        private WebCamTexture device;
+        private WebCamTexture webCamTexture;
         private bool isDisposed;
         /// <summary>
         /// Realtime of the last accepted frame, or of Play before any frame; the watchdog measures
         /// from here.
         /// </summary>
-        private float nextWatchdogTime;
-        private float nextFpsTime;
+        private float lastFrameTime;
+        private float fpsWindowStart;
         private int fpsFrameCount;
         private CameraResolution requestedResolution;
         private CameraResolution selectedResolution;
@@ -48,10 +48,10 @@ namespace App.NativeBridge
         /// Busy means a texture is held, from a successful start until Dispose, including the whole
         /// Opening phase.
         /// </summary>
-        public bool IsBusy => device != null;
-        public Texture Texture => device;
-        public int Width => IsPlaying && device != null ? device.width : 0;
-        public int Height => IsPlaying && device != null ? device.height : 0;
+        public bool IsBusy => webCamTexture != null;
+        public Texture Texture => webCamTexture;
+        public int Width => IsPlaying && webCamTexture != null ? webCamTexture.width : 0;
+        public int Height => IsPlaying && webCamTexture != null ? webCamTexture.height : 0;
         public bool DidUpdateThisFrame => IsPlaying && renderedFrameCount == Time.frameCount;
         public float Fps { get; private set; }
         public CameraResolution RequestedResolution => requestedResolution?.Copy();
@@ -139,8 +139,8 @@ namespace App.NativeBridge
                     if (device.id == settings.CameraId) exists = true;
                 }
                 if (!exists) return Fail(StringTable.GetUnknownCameraCode(), StringTable.GetUnknownWebCamMessage(), completed);
-                device = new WebCamTexture(settings.CameraId, settings.Width, settings.Height, settings.TargetFps);
-                device.Play();
+                webCamTexture = new WebCamTexture(settings.CameraId, settings.Width, settings.Height, settings.TargetFps);
+                webCamTexture.Play();
             }
             catch (Exception exception)
             {
@@ -160,7 +160,7 @@ namespace App.NativeBridge
             renderedFrameCount = -1;
             // Both timers start at Play, so the watchdog allows 15 seconds for the first frame to
             // arrive.
-            nextFpsTime = nextWatchdogTime = Time.realtimeSinceStartup;
+            fpsWindowStart = lastFrameTime = Time.realtimeSinceStartup;
             playCompleted = completed;
             SetState(CameraState.Opening);
             return true;
@@ -172,25 +172,25 @@ namespace App.NativeBridge
         /// </summary>
         internal void UpdateFrame()
         {
-            if (device == null || (State != CameraState.Opening && State != CameraState.Opened)) return;
+            if (webCamTexture == null || (State != CameraState.Opening && State != CameraState.Opened)) return;
             float now = Time.realtimeSinceStartup;
             // Frames of 16 pixels or less on a side are ignored and neither complete opening nor
             // reset the watchdog.
-            if (device.didUpdateThisFrame && device.width > 16 && device.height > 16)
+            if (webCamTexture.didUpdateThisFrame && webCamTexture.width > 16 && webCamTexture.height > 16)
             {
                 // Without fallback any other size ends the session, e.g. requesting 1920x1080 and
                 // receiving 1280x720 fails on that first frame.
-                if (!allowsFallback && (device.width != requestedResolution.width || device.height != requestedResolution.height))
+                if (!allowsFallback && (webCamTexture.width != requestedResolution.width || webCamTexture.height != requestedResolution.height))
                 {
                     Fail(StringTable.GetResolutionUnavailableCode(), StringTable.GetWebCamResolutionMessage());
                     return;
                 }
                 renderedFrameCount = Time.frameCount;
-                nextWatchdogTime = now;
+                lastFrameTime = now;
                 fpsFrameCount++;
                 if (State == CameraState.Opening)
                 {
-                    selectedResolution = new CameraResolution { width = device.width, height = device.height };
+                    selectedResolution = new CameraResolution { width = webCamTexture.width, height = webCamTexture.height };
                     // The callback is taken out before the state change, so a re-entrant Stop or
                     // failure cannot invoke it a second time.
                     var completed = playCompleted;
@@ -201,16 +201,16 @@ namespace App.NativeBridge
             }
             // The completion callback or a state handler above may have stopped the camera,
             // leaving nothing to measure.
-            if (device == null) return;
+            if (webCamTexture == null) return;
             // More than 15 seconds without an accepted frame fails the session, with a code that
             // depends on whether it had opened.
-            if (now - nextWatchdogTime > 15) Fail(State == CameraState.Opening ? StringTable.GetOpenTimeoutCode() : StringTable.GetFramesStoppedCode(), StringTable.GetNoFrameMessage());
-            else if (now - nextFpsTime >= 1)
+            if (now - lastFrameTime > 15) Fail(State == CameraState.Opening ? StringTable.GetOpenTimeoutCode() : StringTable.GetFramesStoppedCode(), StringTable.GetNoFrameMessage());
+            else if (now - fpsWindowStart >= 1)
             {
                 // Example: 30 frames counted over a window of 1.25 seconds give an Fps of 24.
-                Fps = fpsFrameCount / (now - nextFpsTime);
+                Fps = fpsFrameCount / (now - fpsWindowStart);
                 fpsFrameCount = 0;
-                nextFpsTime = now;
+                fpsWindowStart = now;
             }
         }
 
@@ -246,8 +246,8 @@ namespace App.NativeBridge
             // The field is cleared before stopping so re-entrant code sees no camera; finally
             // destroys the texture even when Stop throws, with DestroyImmediate used outside play
             // mode.
-            var owned = device;
-            device = null;
+            var owned = webCamTexture;
+            webCamTexture = null;
             if (active == this) active = null;
             if (owned == null) return;
             try { owned.Stop(); }
