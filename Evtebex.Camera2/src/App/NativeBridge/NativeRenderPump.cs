@@ -77,28 +77,28 @@ namespace App.NativeBridge
             // Iterates backwards so RemoveAt does not skip the next request.
             for (int i = pending.Count - 1; i >= 0; i--)
             {
-                var play = pending[i];
-                bool done = NativeCamera.Evtebex_Done(play.handle) != 0;
+                var request = pending[i];
+                bool done = NativeCamera.Evtebex_Done(request.handle) != 0;
                 // errorMessage is set at most once, so the close is issued only once, and from
                 // then on it replaces the native text in the callback.
-                if (!done && play.errorMessage == null && !RenderTextureUtil.IsValidSize(play.renderTexture, play.width, play.height))
+                if (!done && request.errorMessage == null && !RenderTextureUtil.IsValidSize(request.renderTexture, request.width, request.height))
                 {
-                    play.errorMessage = StringTable.GetTextureLostMessage();
-                    NativeCamera.Evtebex_Close(play.handle);
+                    request.errorMessage = StringTable.GetTextureLostMessage();
+                    NativeCamera.Evtebex_Close(request.handle);
                 }
-                var sb = play.messageBuilder;
+                var sb = request.messageBuilder;
                 sb.Length = 0;
                 // The native side writes into the reused builder, bounded by its capacity of 1024.
-                NativeCamera.Evtebex_Error(play.handle, sb, sb.Capacity);
-                bool same = sb.Length == play.lastMessage.Length;
-                for (int j = 0; same && j < sb.Length; j++) same = sb[j] == play.lastMessage[j];
-                if (!same) play.lastMessage = sb.ToString();
-                try { play.callback(NativeCamera.Evtebex_State(play.handle), NativeCamera.Evtebex_Frames(play.handle), play.errorMessage ?? play.lastMessage, done); }
+                NativeCamera.Evtebex_Error(request.handle, sb, sb.Capacity);
+                bool same = sb.Length == request.lastMessage.Length;
+                for (int j = 0; same && j < sb.Length; j++) same = sb[j] == request.lastMessage[j];
+                if (!same) request.lastMessage = sb.ToString();
+                try { request.callback(NativeCamera.Evtebex_State(request.handle), NativeCamera.Evtebex_Frames(request.handle), request.errorMessage ?? request.lastMessage, done); }
                 catch (Exception exception) { Debug.LogException(exception); }
                 if (done)
                 {
-                    NativeCamera.Evtebex_Forget(play.handle);
-                    RenderTextureUtil.ReleaseTexture(play.renderTexture);
+                    NativeCamera.Evtebex_Forget(request.handle);
+                    RenderTextureUtil.ReleaseTexture(request.renderTexture);
                     pending.RemoveAt(i);
                 }
             }
@@ -108,14 +108,14 @@ namespace App.NativeBridge
         {
             // Plugin events run on the render thread, where the native side fills each request's
             // texture.
-            foreach (var play in pending) GL.IssuePluginEvent(renderEventFunction, play.handle);
+            foreach (var request in pending) GL.IssuePluginEvent(renderEventFunction, request.handle);
         }
 
         /// <summary>
         /// Pausing or quitting closes every session; requests stay queued until the native side
         /// reports done.
         /// </summary>
-        private void OnApplicationPause(bool paused) { if (paused) foreach (var play in pending) NativeCamera.Evtebex_Close(play.handle); }
-        private void OnApplicationQuit() { foreach (var play in pending) NativeCamera.Evtebex_Close(play.handle); }
+        private void OnApplicationPause(bool paused) { if (paused) foreach (var request in pending) NativeCamera.Evtebex_Close(request.handle); }
+        private void OnApplicationQuit() { foreach (var request in pending) NativeCamera.Evtebex_Close(request.handle); }
     }
 }
