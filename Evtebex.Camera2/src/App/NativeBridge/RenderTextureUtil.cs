@@ -11,13 +11,13 @@ namespace App.NativeBridge
     {
         /// <summary>
         /// Makes an ARGB32 linear texture with no depth buffer, antialiasing or mipmaps;
-        /// persistentMemory only chooses its name.
+        /// diagnosticPattern only chooses its name.
         /// </summary>
-        internal static RenderTexture CreateRenderTexture(int width, int height, bool persistentMemory)
+        internal static RenderTexture CreateRenderTexture(int width, int height, bool diagnosticPattern)
         {
             var texture = new RenderTexture(width, height, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear)
             {
-                name = persistentMemory ? StringTable.GetDiagnosticTextureName() : StringTable.GetCameraTextureName(),
+                name = diagnosticPattern ? StringTable.GetDiagnosticTextureName() : StringTable.GetCameraTextureName(),
                 antiAliasing = 1,
                 useMipMap = false
             };

@@ -34,7 +34,7 @@ public sealed class Camera2Controller : MonoBehaviour
     /// </summary>
     private bool _nativeStopping;
     private bool _released;
-    private bool _pauseOwned;
+    private bool _paused;
     private float _fpsTime;
     private int _fpsBase;
     private int _frameCount;
@@ -42,7 +42,7 @@ public sealed class Camera2Controller : MonoBehaviour
     /// Unity frame number in which the frame serial last changed; -1 means no change has been seen
     /// since the open.
     /// </summary>
-    private int _frameChangedThisFrame = -1;
+    private int _serialChangedFrame = -1;
     /// <summary>
     /// Incremented on each successful open; callbacks carry the value current when they were
     /// registered and are ignored once it differs.
@@ -119,7 +119,7 @@ public sealed class Camera2Controller : MonoBehaviour
     /// Example: the serial moves from 41 to 42 during Unity frame 900; this reads true only while
     /// Time.frameCount is still 900 and the state is Opened.
     /// </summary>
-    public bool DidUpdateThisFrame => IsOpened && _frameChangedThisFrame == Time.frameCount;
+    public bool DidUpdateThisFrame => IsOpened && _serialChangedFrame == Time.frameCount;
     /// <summary>
     /// Busy covers everything from session creation to the closed report, including Opening and
     /// Closing, and Open is refused throughout.
@@ -211,7 +211,7 @@ public sealed class Camera2Controller : MonoBehaviour
             return Fail(StringTable.GetBusyCode(), StringTable.GetBusyMessage(), completed, false);
         }
 
-        if (_pauseOwned || IsSuspended() || !base.isActiveAndEnabled)
+        if (_paused || IsSuspended() || !base.isActiveAndEnabled)
         {
             return Fail(StringTable.GetSuspendedCode(), StringTable.GetSuspendedMessage(), completed, true);
         }
@@ -308,7 +308,7 @@ public sealed class Camera2Controller : MonoBehaviour
             _fps = 0;
             _fpsBase = 0;
             _frameCount = 0;
-            _frameChangedThisFrame = -1;
+            _serialChangedFrame = -1;
             _fpsTime = Time.realtimeSinceStartup;
             _completion = completed;
             // The closure below captures this token; a later open increments _generation and
@@ -359,7 +359,7 @@ public sealed class Camera2Controller : MonoBehaviour
         if (serial != _frameCount)
         {
             _frameCount = serial;
-            _frameChangedThisFrame = Time.frameCount;
+            _serialChangedFrame = Time.frameCount;
         }
 
         // Messages starting with the warning prefix are recorded as errors without changing state,
@@ -606,7 +606,7 @@ public sealed class Camera2Controller : MonoBehaviour
     private void OnApplicationPause(bool paused)
     {
         // While paused, Open fails on this flag, and pausing also closes any running session.
-        _pauseOwned = paused;
+        _paused = paused;
         if (paused)
         {
             Close();

@@ -15,7 +15,7 @@ namespace Evtebex.Camera2;
 public sealed class EvtebexCamera : MonoBehaviour, ICamera
 {
     private ICamera _backend;
-    private bool _pauseOwned;
+    private bool _paused;
 
     public bool IsSupported => Backend.IsSupported;
     public CameraState State => Backend.State;
@@ -76,7 +76,7 @@ public sealed class EvtebexCamera : MonoBehaviour, ICamera
         {
             // Suspends when the app is paused or this component is inactive or disabled, which
             // makes the controller's Open fail instead of starting a session.
-            controllerBackend.ApplySuspendState(_pauseOwned || !isActiveAndEnabled);
+            controllerBackend.ApplySuspendState(_paused || !isActiveAndEnabled);
         }
 
         return Backend.Play(settings, completed);
@@ -102,7 +102,7 @@ public sealed class EvtebexCamera : MonoBehaviour, ICamera
     {
         if (Backend is CameraAdapter controllerBackend)
         {
-            controllerBackend.ApplySuspendState(_pauseOwned || !isActiveAndEnabled);
+            controllerBackend.ApplySuspendState(_paused || !isActiveAndEnabled);
         }
 
         return Backend is CameraAdapter controllerBackend2 && controllerBackend2.StartDiagnosticPattern();
@@ -114,7 +114,7 @@ public sealed class EvtebexCamera : MonoBehaviour, ICamera
     /// </summary>
     private void OnApplicationPause(bool paused)
     {
-        _pauseOwned = paused;
+        _paused = paused;
         if (paused && _backend != null)
         {
             _backend.Stop(null);
