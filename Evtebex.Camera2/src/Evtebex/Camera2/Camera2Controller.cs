@@ -211,7 +211,7 @@ public sealed class Camera2Controller : MonoBehaviour
             return Fail(StringTable.GetBusyCode(), StringTable.GetBusyMessage(), completed, false);
         }
 
-        if (_paused || IsSuspended() || !base.isActiveAndEnabled)
+        if (_paused || IsSuspended() || !isActiveAndEnabled)
         {
             return Fail(StringTable.GetSuspendedCode(), StringTable.GetSuspendedMessage(), completed, true);
         }
@@ -239,9 +239,7 @@ public sealed class Camera2Controller : MonoBehaviour
 
         try
         {
-            var requested = new CameraResolution { width = settings.Width, height = settings.Height };
-
-            CameraResolution selected = requested;
+            CameraResolution selected = new CameraResolution { width = settings.Width, height = settings.Height };
             if (!proceduralTestPattern)
             {
                 var devices = GetNativeBackend().GetDevices();
@@ -435,9 +433,9 @@ public sealed class Camera2Controller : MonoBehaviour
         // progress.
         if (!_failedOpen && !_nativeStopping)
         {
-            // The first operation 2 seen while not Opened completes the open: it fixes the output
-            // resolution, switches to Opened and calls the pending callback with true.
-            if (operation == 2 && State != CameraState.Opened)
+            // The first Opened operation seen while not Opened completes the open: it fixes the
+            // output resolution, switches to Opened and calls the pending callback with true.
+            if (operation == (int)CameraState.Opened && State != CameraState.Opened)
             {
                 _outputResolution = _selectedResolution.Copy();
                 var callback = _completion;
@@ -445,11 +443,11 @@ public sealed class Camera2Controller : MonoBehaviour
                 SetState(CameraState.Opened);
                 SafeInvoke(callback, true, null);
             }
-            else if (operation == 3)
+            else if (operation == (int)CameraState.Closing)
             {
                 SetState(CameraState.Closing);
             }
-            else if (State == CameraState.Opening && operation == 1)
+            else if (State == CameraState.Opening && operation == (int)CameraState.Opening)
             {
                 SetState(CameraState.Opening);
             }

@@ -5,7 +5,6 @@
  * InitializeNativeRendering call into Java on every use.
  */
 using System;
-using Evtebex.Camera2;
 using App.NativeBridge;
 using App.Text;
 using UnityEngine;
