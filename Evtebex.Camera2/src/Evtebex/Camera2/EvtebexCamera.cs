@@ -105,7 +105,7 @@ public sealed class EvtebexCamera : MonoBehaviour, ICamera
             controllerBackend.ApplySuspendState(_paused || !isActiveAndEnabled);
         }
 
-        return Backend is CameraAdapter controllerBackend2 && controllerBackend2.StartDiagnosticPattern();
+        return Backend is CameraAdapter adapter && adapter.StartDiagnosticPattern();
     }
 
     /// <summary>
